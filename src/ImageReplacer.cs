@@ -71,6 +71,40 @@ namespace HK_Alvevan
             }
         }
 
+        [HarmonyPatch(typeof(Image), nameof(Image.sprite), MethodType.Setter)]
+        public class ImagePatch
+        {
+            static void Prefix(ref Sprite value)
+            {
+                if (SceneManager.GetActiveScene().name != "Menu_Title" || !EnableReplacement)
+                    return;
+
+                if (value != null)
+                {
+                    var replacedSprite = TryReplaceSprite(value, "Image");
+                    if (replacedSprite != null)
+                        value = replacedSprite;
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(RawImage), nameof(RawImage.texture), MethodType.Setter)]
+        public class RawImagePatch
+        {
+            static void Prefix(ref Texture value)
+            {
+                if (SceneManager.GetActiveScene().name != "Menu_Title" || !EnableReplacement)
+                    return;
+
+                if (value is Texture2D texture)
+                {
+                    var replacedTexture = TryReplaceTexture(texture, "RawImage");
+                    if (replacedTexture != null)
+                        value = replacedTexture;
+                }
+            }
+        }
+
         /// <summary>
         /// Returns null when there is no replacement, and the caller then keeps the original
         /// sprite.
@@ -127,6 +161,8 @@ namespace HK_Alvevan
 
             if (loadedReplacements.ContainsKey(key))
             {
+                // Keeps the original name, as for sprites, so later saves still match the same file.
+                loadedReplacements[key].name = textureName;
                 return loadedReplacements[key];
             }
 

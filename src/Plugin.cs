@@ -42,6 +42,7 @@ namespace HK_Alvevan
             NativeLoader.Load();
             AssemblyLoader.Initialize();
             Harmony.PatchAll();
+            SceneManager.sceneLoaded += (scene, mode) => ImageReplacer.SaveAllImagesInScene();
         }
     }
 }
