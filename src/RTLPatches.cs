@@ -49,6 +49,11 @@ namespace HK_Alvevan
                 new[] {"Inventory", "Map", "Map Key", "Text"},
                 new [] { "Shop Menu/Action Cancel/Text" }
             };
+            /// <summary>
+            /// The nudge already given to each arrow prompt label, so a new text moves it only by
+            /// the difference.
+            /// </summary>
+            private static readonly Dictionary<TMProOld.TMP_Text, float> promptLabelNudges = new Dictionary<TMProOld.TMP_Text, float>();
 
             static void Postfix(TMProOld.TMP_Text __instance, ref string value) {
               
@@ -110,7 +115,9 @@ namespace HK_Alvevan
                     if (value == "تفقد") num2 = 0;
                     else if (value == "ادخل") num2 = 0.1f;
                     else num2 = 0.15f;
-                    __instance.rectTransform.anchoredPosition += new Vector2(0, num2);
+                    promptLabelNudges.TryGetValue(__instance, out float applied);
+                    __instance.rectTransform.anchoredPosition += new Vector2(0, num2 - applied);
+                    promptLabelNudges[__instance] = num2;
                 }
                 if (path1.Contains("_UIManager/UICanvas/AchievementsMenuScreen/Content/ScrollRect/AchievementListUI/Cell/Title"))
                 {

@@ -74,6 +74,17 @@ public class TextTests : GameTest
     }
 
     [Fact]
+    public void ArrowPromptLabelIsNudgedUpOnceHoweverOftenItsTextIsSet()
+    {
+        var label = Tmp("Arrow Prompt New(Clone)/Labels/Enter", "perpetua_tmpro");
+        label.text = "ادخل";
+        label.text = "ادخل";
+        Assert.Equal(0.1f, label.rectTransform.anchoredPosition.y);
+        label.text = "افتح";
+        Assert.Equal(0.15f, label.rectTransform.anchoredPosition.y);
+    }
+
+    [Fact]
     public void ExcludedPathsAndLatinTextAreLeftAloneAndForcedPathsOnlyTurnRightToLeft()
     {
         var excluded = Tmp("Inventory/Shards/Amount", "perpetua_tmpro");
