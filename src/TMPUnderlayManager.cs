@@ -17,6 +17,8 @@ namespace HK_Alvevan
         /// </summary>
         static Dictionary<int, TMP_Text> duplicates = new Dictionary<int, TMP_Text>();
         static HashSet<int> isCreatingSet = new HashSet<int>();
+        /// <summary>The underlay material last made for each clone, keyed by the clone's instance id.</summary>
+        static Dictionary<int, Material> underlayMaterials = new Dictionary<int, Material>();
 
         public static void ApplyUnderlay(TMP_Text original, float colorA)
         {
@@ -69,8 +71,11 @@ namespace HK_Alvevan
 
             Material mat = original.fontMaterial;
             // A new material per call so the underlay colour does not change the original's shared
-            // material.
+            // material; the one made by the previous call is destroyed.
             Material dupMat = new Material(mat);
+            if (underlayMaterials.TryGetValue(duplicate.GetInstanceID(), out var previousMat))
+                UnityEngine.Object.Destroy(previousMat);
+            underlayMaterials[duplicate.GetInstanceID()] = dupMat;
 
             var tex = mat.GetTexture("_MainTex");
             if (tex != null) dupMat.SetTexture("_MainTex", tex);
