@@ -22,6 +22,8 @@ namespace HK_Alvevan
         /// </summary>
         static HashSet<string> savedTextures = new HashSet<string>();
         static Dictionary<string, Texture2D> loadedReplacements = new Dictionary<string, Texture2D>();
+        /// <summary>The sprite last made from each replacement, so assigning it again makes no new one.</summary>
+        static Dictionary<string, Sprite> replacedSprites = new Dictionary<string, Sprite>();
         static bool replacementsLoaded = false;
         public static bool EnableReplacement = true;
         public static bool EnableSaving = false;
@@ -128,6 +130,8 @@ namespace HK_Alvevan
             if (loadedReplacements.ContainsKey(key))
             {
                 var replaceTexture = loadedReplacements[key];
+                if (replacedSprites.TryGetValue(key, out var replacedSprite) && replacedSprite != null && replacedSprite.texture == replaceTexture)
+                    return replacedSprite;
 
                 // The whole replacement image becomes the sprite with a centred pivot; keeping the
                 // original pixelsPerUnit makes a same-sized PNG draw at the same world size.
@@ -139,6 +143,7 @@ namespace HK_Alvevan
 
                 // Keeps the original name so later lookups and saves still match the same file.
                 newSprite.name = originalSprite.name;
+                replacedSprites[key] = newSprite;
                 return newSprite;
             }
 
