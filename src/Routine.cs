@@ -29,9 +29,13 @@ namespace HK_Alvevan
                 // Waits a frame before each check, so a change is picked up one frame late.
                 yield return null;
 
-                // Unity's null check also covers destroyed objects; the loop ends once the
-                // component is gone.
-                if (tmp == null || tmp.IsDestroyed()) yield break;
+                // Unity's null check also covers destroyed objects; the loop ends, and the
+                // component's entry is dropped, once it is gone.
+                if (tmp == null || tmp.IsDestroyed())
+                {
+                    processedTexts.Remove(tmp);
+                    yield break;
+                }
                 string currentText = tmp.text;
 
                 if (!processedTexts[tmp].Contains(currentText))
@@ -57,7 +61,11 @@ namespace HK_Alvevan
             {
                 yield return null;
 
-                if (tmp == null || tmp.IsDestroyed()) yield break;
+                if (tmp == null || tmp.IsDestroyed())
+                {
+                    lastText.Remove(tmp);
+                    yield break;
+                }
                 if (!lastText.ContainsKey(tmp))
                 {
                     lastText[tmp] = tmp.text;
