@@ -130,7 +130,8 @@ namespace HK_Alvevan
             if (loadedReplacements.ContainsKey(key))
             {
                 var replaceTexture = loadedReplacements[key];
-                if (replacedSprites.TryGetValue(key, out var replacedSprite) && replacedSprite != null && replacedSprite.texture == replaceTexture)
+                if (replacedSprites.TryGetValue(key, out var replacedSprite) && replacedSprite != null && replacedSprite.texture == replaceTexture
+                    && replacedSprite.pixelsPerUnit == originalSprite.pixelsPerUnit)
                     return replacedSprite;
 
                 // The whole replacement image becomes the sprite with a centred pivot; keeping the
