@@ -65,14 +65,12 @@ namespace HK_Alvevan
                 // from being shaped twice or spawning its own underlay.
                 if (__instance == null || !ContainsArabic(value)||path.EndsWith("_Underlay")) return;
 
-                string path1 = GetGameObjectPath(__instance.gameObject);
-
                 foreach (var excluded in excludedPaths)
                 {
                     bool match = true;
                     foreach (var part in excluded)
                     {
-                        if (path1.IndexOf(part, StringComparison.OrdinalIgnoreCase) < 0)
+                        if (path.IndexOf(part, StringComparison.OrdinalIgnoreCase) < 0)
                         {
                             match = false;
                             break;
@@ -85,7 +83,7 @@ namespace HK_Alvevan
                     bool match = true;
                     foreach (var part in forced)
                     {
-                        if (path1.IndexOf(part, StringComparison.OrdinalIgnoreCase) < 0)
+                        if (path.IndexOf(part, StringComparison.OrdinalIgnoreCase) < 0)
                         {
                             match = false;
                             break;
@@ -101,31 +99,30 @@ namespace HK_Alvevan
                         return;
                     }
                 }
-                var test = __instance; 
                 // Only top-left is flipped to top-right; other alignments keep their setting.
-                if (test.alignment == TMProOld.TextAlignmentOptions.TopLeft)
+                if (__instance.alignment == TMProOld.TextAlignmentOptions.TopLeft)
                 {
-                    test.alignment = TMProOld.TextAlignmentOptions.TopRight;
+                    __instance.alignment = TMProOld.TextAlignmentOptions.TopRight;
                 }
-                if (path1.Contains("Arrow Prompt New(Clone)/Labels"))
+                if (path.Contains("Arrow Prompt New(Clone)/Labels"))
                 {
                     // Small upward nudges per prompt label; "تفقد" stays in place, "ادخل" moves
                     // 0.1 and any other label 0.15.
-                    float num2 = 0;
-                    if (value == "تفقد") num2 = 0;
-                    else if (value == "ادخل") num2 = 0.1f;
-                    else num2 = 0.15f;
+                    float nudge = 0;
+                    if (value == "تفقد") nudge = 0;
+                    else if (value == "ادخل") nudge = 0.1f;
+                    else nudge = 0.15f;
                     promptLabelNudges.TryGetValue(__instance, out float applied);
-                    __instance.rectTransform.anchoredPosition += new Vector2(0, num2 - applied);
-                    promptLabelNudges[__instance] = num2;
+                    __instance.rectTransform.anchoredPosition += new Vector2(0, nudge - applied);
+                    promptLabelNudges[__instance] = nudge;
                 }
-                if (path1.Contains("_UIManager/UICanvas/AchievementsMenuScreen/Content/ScrollRect/AchievementListUI/Cell/Title"))
+                if (path.Contains("_UIManager/UICanvas/AchievementsMenuScreen/Content/ScrollRect/AchievementListUI/Cell/Title"))
                 {
                     __instance.enableAutoSizing = false;
                     __instance.fontSize = 42;   
                 }
 
-                test.isRightToLeftText = true;
+                __instance.isRightToLeftText = true;
                     value = AssemblyLoader.Process(value);
                     // The font swap is delayed a frame, as changing it inside the setter would be
                     // overwritten by the text assignment.
