@@ -71,8 +71,8 @@ namespace HK_Alvevan
                 // re-export, delete the file.
                 if (File.Exists(outputFile))
                 {
-                    string test = EncryptText(File.ReadAllText(outputFile, Encoding.UTF8));
-                    __result = new UnityEngine.TextAsset(test) { name = asset.name };
+                    string encrypted = EncryptText(File.ReadAllText(outputFile, Encoding.UTF8));
+                    __result = new UnityEngine.TextAsset(encrypted) { name = asset.name };
                     return;
                 }
 
