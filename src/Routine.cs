@@ -53,36 +53,35 @@ namespace HK_Alvevan
                 }
             }
         }
-        public static IEnumerator TextChanges(Text tmp, string oldText)
+        public static IEnumerator TextChanges(Text uiText, string oldText)
         {
             // Starts from the current text so only later changes are reversed.
-            lastText[tmp] = tmp.text;
+            lastText[uiText] = uiText.text;
             while (true)
             {
                 yield return null;
 
-                if (tmp == null || tmp.IsDestroyed())
+                if (uiText == null || uiText.IsDestroyed())
                 {
-                    lastText.Remove(tmp);
+                    lastText.Remove(uiText);
                     yield break;
                 }
-                if (!lastText.ContainsKey(tmp))
+                if (!lastText.ContainsKey(uiText))
                 {
-                    lastText[tmp] = tmp.text;
+                    lastText[uiText] = uiText.text;
                 }
-                if (tmp.text != lastText[tmp])
+                if (uiText.text != lastText[uiText])
                 {
-                    tmp.font = FontReplacer.TextFont;
-                    var text = tmp.text;
-                    string replacement = Reverse.Process(AssemblyLoader.Process(text));
+                    uiText.font = FontReplacer.TextFont;
+                    string replacement = Reverse.Process(AssemblyLoader.Process(uiText.text));
 
-                    if (tmp.text != replacement)
+                    if (uiText.text != replacement)
                     {
-                        tmp.text = replacement;
+                        uiText.text = replacement;
                     }
                     // Stores the processed text, so the next frame sees no change and it is not
                     // reversed back.
-                    lastText[tmp] = tmp.text;
+                    lastText[uiText] = uiText.text;
                 }
             }
         }
